@@ -429,15 +429,15 @@ public class GSGUI : MonoBehaviour {
 		m_player.restartLevel();
 	}
 
-	private string getTimeString(){
+	public static string getTimeString(float seconds){
 		string timeStr = string.Empty;
 
-		System.TimeSpan time = System.TimeSpan.FromSeconds(m_timeElapsed);
+		System.TimeSpan time = System.TimeSpan.FromSeconds(seconds);
 		
 		timeStr = string.Format("{0:00}:{1:00}.{2:000}", time.Minutes, time.Seconds, time.Milliseconds);
 
-		if(time.TotalHours > 1)
-			timeStr = string.Empty + System.Math.Floor(time.TotalHours) + timeStr;
+		if(time.TotalHours >= 1)
+			timeStr = string.Empty + System.Math.Floor(time.TotalHours) + ":" + timeStr;
 		return timeStr;
 	}
 
