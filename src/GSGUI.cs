@@ -223,7 +223,7 @@ public class GSGUI : MonoBehaviour {
 			showCursor = true;
 		}
 
-		m_cursor.SetActive(paused);
+		m_cursor.SetActive(showCursor);
 	}
 
 	/// <summary>
@@ -285,14 +285,16 @@ public class GSGUI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Advances with scaled Time.deltaTime. The object is switched off only after alpha reaches 0,
-	/// and only if it has not been destroyed in the meantime.
+	/// Fades out on real time, as fadeIn does, so that it also finishes while paused. The object is
+	/// switched off only after alpha reaches 0, and only if it has not been destroyed in the meantime.
 	/// </summary>
 	protected IEnumerator fadeOut(GameObject obj, UIPanel panel, float time){
 		panel.alpha = 1;
+		float lastTime = 0f;
 		while(panel.alpha > 0){
+			lastTime = Time.realtimeSinceStartup;
 			yield return 0;
-			panel.alpha = Mathf.Max(0, (panel.alpha - Time.deltaTime/time));
+			panel.alpha = Mathf.Max(0, (panel.alpha - (Time.realtimeSinceStartup - lastTime)/time));
 		}
 		if(obj){
 			obj.SetActive(false);
@@ -371,7 +373,7 @@ public class GSGUI : MonoBehaviour {
 			fadeVROut(0.25f, fadeToRed);
 			activatePanel(m_blackoutPanel, m_blackoutPanelComp, 0.25f);
 			if(fadeToRed){
-				m_blackoutBackground.GetComponent<UISprite>().color = Color.black;
+				m_blackoutBackground.GetComponent<UISprite>().color = Color.red;
 			}
 		} else {
 			fadeVRIn(0.25f);
@@ -385,6 +387,7 @@ public class GSGUI : MonoBehaviour {
 	/// </summary>
 	public void showLoading(string text, Texture loadingTexture = null){
 		m_loading = true;
+		m_loadingPanel.transform.FindChild("LoadingLabel").GetComponent<UILabel>().text = text;
 		if(loadingTexture != null){
 			GameObject background = m_loadingPanel.transform.FindChild("Background").gameObject;
 			background.GetComponent<UITexture>().mainTexture = loadingTexture;
@@ -478,17 +481,15 @@ public class GSGUI : MonoBehaviour {
 		if(m_oculusLabel == null){
 			m_oculusLabel = GameObject.Find("OculusLabel").gameObject.GetComponent<UILabel>();
 		}
-		// Stored value 1 shows "Off" and 0 shows "On", matching the order toggleOculus cycles
-		// through.
 		switch(vrSetting){
 			case 2:
 				m_oculusLabel.text = "VR: Auto";
 				break;
 			case 1:
-				m_oculusLabel.text = "VR: Off";
+				m_oculusLabel.text = "VR: On";
 				break;
 			case 0:
-				m_oculusLabel.text = "VR: On";
+				m_oculusLabel.text = "VR: Off";
 				break;
 		}
 	}
