@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class GSGUI : MonoBehaviour {
 
@@ -51,6 +52,8 @@ public class GSGUI : MonoBehaviour {
 	private float m_timeElapsed = 0f;
 
 	private ConfirmationDelegate m_callback;
+
+	private Dictionary<GameObject, Coroutine> m_fadeOuts = new Dictionary<GameObject, Coroutine>();
 
 	public delegate void ConfirmationDelegate(bool confirmed);
 
@@ -227,10 +230,16 @@ public class GSGUI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Starts a fade only when the object is inactive in the hierarchy. A panel that is still
-	/// visible, including one still fading out, gets no new fade.
+	/// Starts a fade only when the object is inactive in the hierarchy. A panel still fading out
+	/// stays: its fade-out stops and it shows in full.
 	/// </summary>
 	protected void activatePanel(GameObject obj, UIPanel panel, float time){
+		Coroutine fading;
+		if(m_fadeOuts.TryGetValue(obj, out fading)){
+			StopCoroutine(fading);
+			m_fadeOuts.Remove(obj);
+			panel.alpha = 1;
+		}
 		if(!obj.activeInHierarchy){
 			obj.SetActive(true);
 			StartCoroutine(fadeIn(panel, time));
@@ -238,12 +247,12 @@ public class GSGUI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Checks activeSelf, so a panel that is already hidden is left alone. The panel stays active
-	/// until fadeOut finishes.
+	/// Checks activeSelf, so a panel that is already hidden is left alone, and so is one already
+	/// fading out. The panel stays active until fadeOut finishes.
 	/// </summary>
 	protected void deactivatePanel(GameObject obj, UIPanel panel, float time){
-		if(obj.activeSelf){
-			StartCoroutine(fadeOut(obj, panel, time));
+		if(obj.activeSelf && !m_fadeOuts.ContainsKey(obj)){
+			m_fadeOuts[obj] = StartCoroutine(fadeOut(obj, panel, time));
 		}
 	}
 

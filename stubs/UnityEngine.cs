@@ -116,10 +116,23 @@ namespace UnityEngine {
 		/// <summary>
 		/// Runs the routine to its first yield now, then one step a frame.
 		/// </summary>
-		public void StartCoroutine(IEnumerator routine){
+		public Coroutine StartCoroutine(IEnumerator routine){
 			if(routine.MoveNext()){
 				Engine.s_routines.Add(routine);
 			}
+			return new Coroutine(routine);
+		}
+
+		public void StopCoroutine(Coroutine routine){
+			Engine.s_routines.Remove(routine.m_routine);
+		}
+	}
+
+	public class Coroutine {
+		internal readonly IEnumerator m_routine;
+
+		internal Coroutine(IEnumerator routine){
+			m_routine = routine;
 		}
 	}
 

@@ -223,6 +223,13 @@ public class GSGUITests {
 		Assert.Equal("Loading the cellar", text("LoadingPanel/LoadingLabel"));
 		Assert.Same(texture, obj("LoadingPanel/Background").GetComponent<UITexture>().mainTexture);
 		Assert.True(vrFadedOut());
+
+		// A panel still wanted stays shown when the GUI state changes again.
+		m_gui.toggleMenu();
+		Engine.runFrames(60);
+		Assert.True(on("LoadingPanel"));
+		Assert.Equal(1f, alpha("LoadingPanel"));
+		Assert.True(on("MainPanel"));
 	}
 
 	[Fact]
