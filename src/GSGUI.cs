@@ -488,7 +488,7 @@ public class GSGUI : MonoBehaviour {
 	protected void updateOculusButton(){
 		int vrSetting = PlayerPrefs.GetInt("UseOculus", 2);
 		if(m_oculusLabel == null){
-			m_oculusLabel = GameObject.Find("OculusLabel").gameObject.GetComponent<UILabel>();
+			m_oculusLabel = GameObject.Find("OculusLabel").GetComponent<UILabel>();
 		}
 		switch(vrSetting){
 			case 2:
