@@ -442,14 +442,14 @@ public class GSGUI : MonoBehaviour {
 	}
 
 	public static string getTimeString(float seconds){
-		string timeStr = string.Empty;
+		string timeStr;
 
 		System.TimeSpan time = System.TimeSpan.FromSeconds(seconds);
 		
 		timeStr = string.Format("{0:00}:{1:00}.{2:000}", time.Minutes, time.Seconds, time.Milliseconds);
 
 		if(time.TotalHours >= 1)
-			timeStr = string.Empty + System.Math.Floor(time.TotalHours) + ":" + timeStr;
+			timeStr = System.Math.Floor(time.TotalHours) + ":" + timeStr;
 		return timeStr;
 	}
 
